@@ -281,7 +281,9 @@ namespace stereoToolset
             Bitmap orig = new Bitmap(origleft);
             Bitmap other = new Bitmap(origright);
 
-            Bitmap result = new Bitmap(orig);
+            // Types above 20 match no branch below and return this plain copy; every other type
+            // makes its own result.
+            Bitmap result = type > 20 ? new Bitmap(orig) : null;
 
             //calculate converge offset
             int ofsLeft = 0;
@@ -533,19 +535,20 @@ namespace stereoToolset
                 Bitmap outimg;
                 outimg = new Bitmap(OutputSizeX, result.Height);
                 Graphics g1 = Graphics.FromImage(outimg);
-                g1.FillRectangle(new SolidBrush(Color.Black), new Rectangle(0, 0, OutputSizeX, result.Height));
+                g1.FillRectangle(Brushes.Black, new Rectangle(0, 0, OutputSizeX, result.Height));
                 // Drawing at minus offsetX crops the centre of the wide image into the narrower
                 // output, and the black fill shows wherever it falls short.
                 g1.DrawImage(result, -offsetX, 0);
+                g1.Dispose();
 
                 result.Dispose();
+                orig.Dispose();
+                other.Dispose();
                 if (dosave)
                 {
                     // Interlaced and anaglyph output is saved as TIFF, while the layouts below are
                     // saved as JPEG.
                     outimg.Save(savepath, ImageFormat.Tiff);
-                    orig.Dispose();
-                    other.Dispose();
                 }
                 return outimg;
             }
@@ -567,10 +570,11 @@ namespace stereoToolset
                 Rectangle srcRectRightEye = new Rectangle(OutputSizeX, 0, OutputSizeX + offsetX + ofsRight, orig.Height);
 
 
-                myGraph.FillRectangle(new SolidBrush(Color.Black), new Rectangle(0, 0, result.Width, result.Height));
+                myGraph.FillRectangle(Brushes.Black, new Rectangle(0, 0, result.Width, result.Height));
 
                 myGraph.DrawImage(orig, srcRectLeftEye, destRectLeftEye, gu);
                 myGraph.DrawImage(other, srcRectRightEye, destRectRightEye, gu);
+                myGraph.Dispose();
 
             }
             if (type == 16) //full right left
@@ -586,10 +590,11 @@ namespace stereoToolset
                 Rectangle srcRectLeftEye = new Rectangle(0, 0, OutputSizeX, orig.Height);
                 Rectangle srcRectRightEye = new Rectangle(OutputSizeX, 0, OutputSizeX + offsetX + ofsLeft, orig.Height);
 
-                myGraph.FillRectangle(new SolidBrush(Color.Black), new Rectangle(0, 0, result.Width, result.Height));
+                myGraph.FillRectangle(Brushes.Black, new Rectangle(0, 0, result.Width, result.Height));
 
                 myGraph.DrawImage(other, srcRectLeftEye, destRectRightEye, gu);
                 myGraph.DrawImage(orig, srcRectRightEye, destRectLeftEye, gu);
+                myGraph.Dispose();
             }
             if (type == 17) //half left right
             {
@@ -598,20 +603,22 @@ namespace stereoToolset
                 result = new Bitmap(OutputSizeX, orig.Height * 2);
                 Graphics myGraph = Graphics.FromImage(result);
 
-                myGraph.FillRectangle(new SolidBrush(Color.Black), new Rectangle(0, 0, result.Width, result.Height));
+                myGraph.FillRectangle(Brushes.Black, new Rectangle(0, 0, result.Width, result.Height));
 
                 myGraph.DrawImage(orig, new Rectangle(ofsLeft - offsetX, 0, orig.Width, orig.Height));
                 myGraph.DrawImage(other, new Rectangle(ofsRight - offsetX, orig.Height, orig.Width, orig.Height));
+                myGraph.Dispose();
             }
             if (type == 18) //half right left
             {
                 result = new Bitmap(OutputSizeX, orig.Height * 2);
                 Graphics myGraph = Graphics.FromImage(result);
 
-                myGraph.FillRectangle(new SolidBrush(Color.Black), new Rectangle(0, 0, result.Width, result.Height));
+                myGraph.FillRectangle(Brushes.Black, new Rectangle(0, 0, result.Width, result.Height));
 
                 myGraph.DrawImage(other, new Rectangle(ofsRight - offsetX, 0, orig.Width, orig.Height));
                 myGraph.DrawImage(orig, new Rectangle(ofsLeft - offsetX, orig.Height, orig.Width, orig.Height));
+                myGraph.Dispose();
             }
 
             // Only the left view is produced, at the cropped width and shifted by its own offset.
@@ -620,17 +627,21 @@ namespace stereoToolset
                 result = new Bitmap(OutputSizeX, orig.Height);
                 Graphics myGraph = Graphics.FromImage(result);
 
-                myGraph.FillRectangle(new SolidBrush(Color.Black), new Rectangle(0, 0, result.Width, result.Height));
+                myGraph.FillRectangle(Brushes.Black, new Rectangle(0, 0, result.Width, result.Height));
                 myGraph.DrawImage(orig, new Rectangle(ofsLeft - offsetX, 0, orig.Width, orig.Height));
+                myGraph.Dispose();
             }
             if (type == 20) //Half SSBS, right eye
             {
                 result = new Bitmap(OutputSizeX, orig.Height);
                 Graphics myGraph = Graphics.FromImage(result);
 
-                myGraph.FillRectangle(new SolidBrush(Color.Black), new Rectangle(0, 0, result.Width, result.Height));
+                myGraph.FillRectangle(Brushes.Black, new Rectangle(0, 0, result.Width, result.Height));
                 myGraph.DrawImage(other, new Rectangle(ofsRight - offsetX, 0, orig.Width, orig.Height));
+                myGraph.Dispose();
             }
+            orig.Dispose();
+            other.Dispose();
             if (dosave)
             {
                 result.Save(savepath, ImageFormat.Jpeg);
