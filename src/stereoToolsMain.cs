@@ -328,8 +328,7 @@ namespace stereoToolset
                 // which is why both inputs must match in size and format.
                 BitmapData otherData = other.LockBits(rect, ImageLockMode.ReadOnly, result.PixelFormat);
 
-                IntPtr ptr1 = origData.Scan0;
-                IntPtr ptr2 = origData.Scan0;
+                IntPtr origPointer = origData.Scan0;
                 IntPtr otherPointer = otherData.Scan0;
 
                 int origSize = Math.Abs(origData.Stride) * origData.Height;
@@ -339,8 +338,8 @@ namespace stereoToolset
                 // A second, unmodified copy of the left view is kept because the loop overwrites
                 // the first copy while later pixels still read shifted left values.
                 byte[] pixelValuesOrig2 = new byte[origSize];
-                Marshal.Copy(ptr1, pixelValuesOrig, 0, origSize);
-                Marshal.Copy(ptr2, pixelValuesOrig2, 0, origSize);
+                Marshal.Copy(origPointer, pixelValuesOrig, 0, origSize);
+                Marshal.Copy(origPointer, pixelValuesOrig2, 0, origSize);
                 Marshal.Copy(otherPointer, pixelValuesOther, 0, origSize);
 
                 // The loop writes bytes 0 to 2 of each pixel, so this needs at least 24 bits per
@@ -528,7 +527,7 @@ namespace stereoToolset
                 }
                 // The pixel data must be copied back before UnlockBits, or the changes never reach
                 // the bitmap.
-                Marshal.Copy(pixelValuesOrig, 0, ptr1, origSize);
+                Marshal.Copy(pixelValuesOrig, 0, origPointer, origSize);
                 result.UnlockBits(origData);
                 other.UnlockBits(otherData);
 
