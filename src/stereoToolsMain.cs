@@ -403,13 +403,13 @@ namespace stereoToolset
                     {
                         int leftBoundIndex = iy;
                         int rightBoundIndex = leftBoundIndex + rowSize;
-                        int otherIndex = ix + iy + ofsLeft * pixelSize;
-                        int sameIndex = ix + iy + ofsRight * pixelSize;
+                        int leftEyeIndex = ix + iy + ofsLeft * pixelSize;
+                        int rightEyeIndex = ix + iy + ofsRight * pixelSize;
 
                         // A shifted source pixel must stay inside the same row. Otherwise it would
                         // wrap into the neighbouring row, so such pixels are blacked out instead.
-                        if (otherIndex < leftBoundIndex || otherIndex < 0 || otherIndex >= rightBoundIndex || otherIndex >= pixelValuesOrig.Length * pixelSize
-                            || sameIndex < leftBoundIndex || sameIndex < 0 || sameIndex >= rightBoundIndex || sameIndex >= pixelValuesOrig.Length * pixelSize)
+                        if (leftEyeIndex < leftBoundIndex || leftEyeIndex < 0 || leftEyeIndex >= rightBoundIndex || leftEyeIndex >= pixelValuesOrig.Length * pixelSize
+                            || rightEyeIndex < leftBoundIndex || rightEyeIndex < 0 || rightEyeIndex >= rightBoundIndex || rightEyeIndex >= pixelValuesOrig.Length * pixelSize)
                         {
                             //This is where we've reached one of the sides of the image and accessed memory outside of it
                             //Just set this pixel to black
