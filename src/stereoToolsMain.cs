@@ -558,21 +558,18 @@ namespace stereoToolset
                 result = new Bitmap(OutputSizeX * 2, orig.Height);
                 Graphics myGraph = Graphics.FromImage(result);
 
-                // The destination and source rectangles are passed to DrawImage in swapped
-                // positions relative to their names, so the rectangle named as the source is the
-                // one drawn into.
-                Rectangle destRectLeftEye = new Rectangle(-ofsLeft + offsetX, 0, OutputSizeX, orig.Height);
-                Rectangle destRectRightEye = new Rectangle(-ofsRight + offsetX, 0, OutputSizeX + ofsRight + offsetX, orig.Height);
+                Rectangle srcRectLeftEye = new Rectangle(-ofsLeft + offsetX, 0, OutputSizeX, orig.Height);
+                Rectangle srcRectRightEye = new Rectangle(-ofsRight + offsetX, 0, OutputSizeX + ofsRight + offsetX, orig.Height);
 
 
-                Rectangle srcRectLeftEye = new Rectangle(0, 0, OutputSizeX, orig.Height);
-                Rectangle srcRectRightEye = new Rectangle(OutputSizeX, 0, OutputSizeX + offsetX + ofsRight, orig.Height);
+                Rectangle destRectLeftEye = new Rectangle(0, 0, OutputSizeX, orig.Height);
+                Rectangle destRectRightEye = new Rectangle(OutputSizeX, 0, OutputSizeX + offsetX + ofsRight, orig.Height);
 
 
                 myGraph.FillRectangle(Brushes.Black, new Rectangle(0, 0, result.Width, result.Height));
 
-                myGraph.DrawImage(orig, srcRectLeftEye, destRectLeftEye, gu);
-                myGraph.DrawImage(other, srcRectRightEye, destRectRightEye, gu);
+                myGraph.DrawImage(orig, destRectLeftEye, srcRectLeftEye, gu);
+                myGraph.DrawImage(other, destRectRightEye, srcRectRightEye, gu);
                 myGraph.Dispose();
 
             }
@@ -583,16 +580,16 @@ namespace stereoToolset
                 Graphics myGraph = Graphics.FromImage(result);
 
 
-                Rectangle destRectRightEye = new Rectangle(-ofsRight + offsetX, 0, OutputSizeX, orig.Height);
-                Rectangle destRectLeftEye = new Rectangle(-ofsLeft + offsetX, 0, OutputSizeX + ofsLeft + offsetX, orig.Height);
+                Rectangle srcRectRightEye = new Rectangle(-ofsRight + offsetX, 0, OutputSizeX, orig.Height);
+                Rectangle srcRectLeftEye = new Rectangle(-ofsLeft + offsetX, 0, OutputSizeX + ofsLeft + offsetX, orig.Height);
 
-                Rectangle srcRectLeftEye = new Rectangle(0, 0, OutputSizeX, orig.Height);
-                Rectangle srcRectRightEye = new Rectangle(OutputSizeX, 0, OutputSizeX + offsetX + ofsLeft, orig.Height);
+                Rectangle destRectRightEye = new Rectangle(0, 0, OutputSizeX, orig.Height);
+                Rectangle destRectLeftEye = new Rectangle(OutputSizeX, 0, OutputSizeX + offsetX + ofsLeft, orig.Height);
 
                 myGraph.FillRectangle(Brushes.Black, new Rectangle(0, 0, result.Width, result.Height));
 
-                myGraph.DrawImage(other, srcRectLeftEye, destRectRightEye, gu);
-                myGraph.DrawImage(orig, srcRectRightEye, destRectLeftEye, gu);
+                myGraph.DrawImage(other, destRectRightEye, srcRectRightEye, gu);
+                myGraph.DrawImage(orig, destRectLeftEye, srcRectLeftEye, gu);
                 myGraph.Dispose();
             }
             if (type == 17) //half left right
