@@ -353,48 +353,48 @@ namespace stereoToolset
                 // Columns 0 to 2 weight the left view's R, G and B and columns 3 to 5 the right
                 // view's. Rows 0 to 2 produce the stored bytes B, G and R. Weights are in
                 // thousandths, so each row summing to 1000 keeps the result within 0 to 255.
-                int[,] matrix = new int[,]{{0, 0, 0, 0, 0, 1000},
+                int[,] matrix_colorRedCyan = new int[,]{{0, 0, 0, 0, 0, 1000},
                  {0, 0, 0, 0, 1000, 0},
                  {1000, 0, 0, 0, 0, 0}};
                 // 299, 587 and 114 are the luma weights, which turn one view into grey before it
                 // is placed in a channel.
-                int[,] matrix_oc = new int[,]{{0, 0, 0, 299, 587, 114},
+                int[,] matrix_grayRedCyan = new int[,]{{0, 0, 0, 299, 587, 114},
                  {0, 0, 0, 299, 587, 114},
                  {299, 587, 114, 0, 0, 0}};
-                int[,] matrix_TRO = new int[,]{{0, 0, 0, 0, 0, 1000},
+                int[,] matrix_halfRedCyan = new int[,]{{0, 0, 0, 0, 0, 1000},
                  {0, 0, 0, 0, 1000, 0},
                  {299, 587, 114, 0, 0, 0}};
-                int[,] matrix_df = new int[,]{{0, 0, 0, 0, 0, 1000},
+                int[,] matrix_colorAmberBlue = new int[,]{{0, 0, 0, 0, 0, 1000},
                  {0, 1000, 0, 0, 0, 0},
                  {1000, 0, 0, 0, 0, 0}};
-                int[,] matrix_GRI = new int[,]{{0, 0, 0, 299, 587, 114},
+                int[,] matrix_grayAmberBlue = new int[,]{{0, 0, 0, 299, 587, 114},
                  {299, 587, 114, 0, 0, 0},
                  {299, 587, 114, 0, 0, 0}};
-                int[,] matrix_TRI = new int[,]{{0, 0, 0, 299, 587, 114},
+                int[,] matrix_halfAmberBlue = new int[,]{{0, 0, 0, 299, 587, 114},
                  {0, 1000, 0, 0, 0, 0},
                  {1000, 0, 0, 0, 0, 0}};
-                int[,] matrix_BRI = new int[,]{{0, 0, 0, 0, 0, 1000},
+                int[,] matrix_colorGreenMagenta = new int[,]{{0, 0, 0, 0, 0, 1000},
                  {0, 1000, 0, 0, 0, 0},
                  {0, 0, 0, 1000, 0, 0}};
-                int[,] matrix_WOW = new int[,]{{0, 0, 0, 299, 587, 114},
+                int[,] matrix_grayGreenMagenta = new int[,]{{0, 0, 0, 299, 587, 114},
                  {299, 587, 114, 0, 0, 0},
                  {0, 0, 0, 299, 587, 114}};
-                int[,] matrix_WOW2 = new int[,]{{0, 0, 0, 0, 0, 1000},
+                int[,] matrix_halfGreenMagenta = new int[,]{{0, 0, 0, 0, 0, 1000},
                  {299, 587, 114, 0, 0, 0},
                  {0, 0, 0, 1000, 0, 0}};
                 // Types 10 to 14 and any unknown type up to 14 fall back to this first matrix for
                 // the matrix step.
-                int[,] matrix_tmp = matrix;
+                int[,] matrix_tmp = matrix_colorRedCyan;
 
-                if (type == 1) matrix_tmp = matrix;
-                if (type == 2) matrix_tmp = matrix_df;
-                if (type == 3) matrix_tmp = matrix_BRI;
-                if (type == 4) matrix_tmp = matrix_oc;
-                if (type == 5) matrix_tmp = matrix_GRI;
-                if (type == 6) matrix_tmp = matrix_WOW;
-                if (type == 7) matrix_tmp = matrix_TRO;
-                if (type == 8) matrix_tmp = matrix_TRI;
-                if (type == 9) matrix_tmp = matrix_WOW2;
+                if (type == 1) matrix_tmp = matrix_colorRedCyan;
+                if (type == 2) matrix_tmp = matrix_colorAmberBlue;
+                if (type == 3) matrix_tmp = matrix_colorGreenMagenta;
+                if (type == 4) matrix_tmp = matrix_grayRedCyan;
+                if (type == 5) matrix_tmp = matrix_grayAmberBlue;
+                if (type == 6) matrix_tmp = matrix_grayGreenMagenta;
+                if (type == 7) matrix_tmp = matrix_halfRedCyan;
+                if (type == 8) matrix_tmp = matrix_halfAmberBlue;
+                if (type == 9) matrix_tmp = matrix_halfGreenMagenta;
                 for (int iy = 0; iy < pixelValuesOrig.Length; iy += rowSize)
                 {
                     // Each row is walked across the full stride, so padding bytes are visited as
